@@ -151,6 +151,7 @@ public class GameplayController : MonoBehaviour
                 lives = maxLive - 1;
                 GameController.instance.currentLives = lives;
                 GameController.instance.currentScore = 0;
+                GameController.instance.currentLevel = 1;
                 score = GameController.instance.currentScore;
                 highScore = GameController.instance.highScore;
                 scoreText.text = score.ToString("N0");
