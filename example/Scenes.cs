@@ -14,19 +14,20 @@ public static class Scenes
     public static readonly string[] names = { "Main Menu", "Level 1", "Level 2" };
 
     // '#' wall, '.' silver coin, 'o' gold coin, ' ' path, 'T' teleporter, 'E' house entrance where
-    // Red starts, 'H' house, 'h' house cells below it, 'P' player, 'C' camera on a wall.
+    // Red starts, 'H' house, 'h' house cells below it (the lowest is the maze's dead end), 'P'
+    // player, 'C' camera on a wall.
     public static readonly string[] layout =
     {
         "###############",
         "#o...........o#",
         "#.###.#.#.###.#",
-        "#.....#E#.....#",
+        "#......E......#",
         "###.###H###.###",
         "T ..###h###.. T",
         "###.###h###.###",
         "#.....#C#.....#",
-        "#.###.#.#.###.#",
-        "#o.....P.....o#",
+        "#.###.###.###.#",
+        "#o.......P...o#",
         "###############",
     };
 

@@ -89,6 +89,37 @@ public abstract class GameTest : IDisposable
         Run("click Start", "wait 3.5");
     }
 
+    /// <summary>
+    /// Runs frames until the player arrives on the node of that cell, for at most ten seconds.
+    /// </summary>
+    protected static void Until(Vector2 cell)
+    {
+        // Exact: arriving snaps onto the node, where a near miss of the tolerant == does not.
+        for (int frame = 0; frame < 600 && (Position(Player).x != cell.x || Position(Player).y != cell.y); frame++)
+        {
+            Engine.Frame();
+        }
+    }
+
+    /// <summary>
+    /// Stops the player on the ghost's cell and runs the frame in which the ghost meets it.
+    /// </summary>
+    protected static void Meet(EnemyController ghost)
+    {
+        Player.GetComponent<PlayerController>().canMove = false;
+        Player.transform.position = ghost.transform.position;
+        Engine.Frame();
+    }
+
+    /// <summary>
+    /// Stops the player on a wall cell where no ghost can touch it.
+    /// </summary>
+    protected static void Park(Vector2 cell)
+    {
+        Player.GetComponent<PlayerController>().canMove = false;
+        Player.transform.position = cell;
+    }
+
     protected static GameObject Player { get { return GameObject.Find("Player"); } }
 
     protected static EnemyController Ghost(string color)
