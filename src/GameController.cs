@@ -19,6 +19,7 @@ public class GameController : MonoBehaviour
     // Level scenes are named "Level " plus this number.
     public int currentLevel = 1;
 
+    private static readonly DataContractSerializer serializer = new DataContractSerializer(typeof(GameData));
     private GameData data;
 
     void Awake()
@@ -50,7 +51,7 @@ public class GameController : MonoBehaviour
         {
             using (FileStream file = File.OpenRead(SavePath()))
             {
-                data = (GameData)new DataContractSerializer(typeof(GameData)).ReadObject(file);
+                data = (GameData)serializer.ReadObject(file);
             }
             isMusicOn = data.GetIsMusicOn();
             highScore = data.GetHighScore();
@@ -72,7 +73,7 @@ public class GameController : MonoBehaviour
         data.SetHighScore(highScore);
         using (FileStream file = File.Create(SavePath()))
         {
-            new DataContractSerializer(typeof(GameData)).WriteObject(file, data);
+            serializer.WriteObject(file, data);
         }
     }
 
