@@ -93,7 +93,7 @@ public static class Program
     public static string Screen()
     {
         int scene = SceneManager.GetActiveScene().buildIndex;
-        char[][] maze = Scenes.layout.Select(row => row.Select(cell => "#C".Contains(cell) ? '#' : ' ').ToArray()).ToArray();
+        char[][] maze = Scenes.layout.Select((row, r) => row.Select((cell, c) => Scenes.IsOpen(c, r) ? ' ' : '#').ToArray()).ToArray();
         List<string> ui = new List<string>();
         foreach (GameObject gameObject in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
         {

@@ -189,7 +189,7 @@ public static class Scenes
         }
     }
 
-    static bool IsOpen(int column, int row)
+    public static bool IsOpen(int column, int row)
     {
         return row >= 0 && row < layout.Length && column >= 0 && column < layout[row].Length && !"#C".Contains(layout[row][column]);
     }

@@ -19,9 +19,10 @@ namespace UnityEngine
         public static bool quitCalled;
 
         internal static List<GameObject> objects = new List<GameObject>();
-        internal static List<Object> doomed = new List<Object>();
+        internal static List<GameObject> doomed = new List<GameObject>();
         static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static List<Coroutine> coroutines = new List<Coroutine>();
+        static Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         internal static List<(string name, Action create)> buildList = new List<(string, Action)>();
         internal static int activeScene;
         internal static int? nextScene;
@@ -91,9 +92,9 @@ namespace UnityEngine
                 }
                 buildList[activeScene].create();
             }
-            foreach (Object obj in doomed.ToArray())
+            foreach (GameObject gameObject in doomed.ToArray())
             {
-                Kill(obj as GameObject ?? ((Component)obj).gameObject);
+                Kill(gameObject);
             }
             doomed.Clear();
         }
@@ -164,7 +165,11 @@ namespace UnityEngine
 
         static void Send(MonoBehaviour behaviour, string message)
         {
-            MethodInfo method = behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            (Type, string) key = (behaviour.GetType(), message);
+            if (!messages.TryGetValue(key, out MethodInfo method))
+            {
+                method = messages[key] = key.Item1.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            }
             try
             {
                 method?.Invoke(behaviour, null);

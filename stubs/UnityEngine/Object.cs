@@ -22,18 +22,22 @@ namespace UnityEngine
         /// </summary>
         public static void Destroy(Object obj)
         {
-            Engine.doomed.Add(obj);
+            Engine.doomed.Add(Owner(obj));
         }
 
         public static void DontDestroyOnLoad(Object obj)
         {
-            GameObject gameObject = obj as GameObject ?? ((Component)obj).gameObject;
-            gameObject.keep = true;
+            Owner(obj).keep = true;
         }
 
         public static Object[] FindObjectsOfType(System.Type type)
         {
             return Engine.Active().Where(type.IsInstanceOfType).ToArray();
+        }
+
+        static GameObject Owner(Object obj)
+        {
+            return obj as GameObject ?? ((Component)obj).gameObject;
         }
 
         static bool IsNull(Object obj)
