@@ -609,6 +609,10 @@ public class GameplayController : MonoBehaviour
     {
 
         lives--;
+        if (GameController.instance != null)
+        {
+            GameController.instance.currentLives = lives;
+        }
 
         // lives counts spare lives, so game over happens only when a death comes with none left,
         // for example 0 becoming -1.
@@ -699,6 +703,7 @@ public class GameplayController : MonoBehaviour
 
     public void QuitButton()
     {
+        MusicController.instance.StopOrPlaySoundWhenAdsShow(false);
         AdsManager.Instanse.HideBannerAds();
         SceneManager.LoadScene("Main Menu");
     }

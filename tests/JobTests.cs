@@ -204,6 +204,9 @@ public class JobTests : GameTest
         Assert.Contains("Ready \"READY\"", Program.Screen());
         Assert.Contains("| Life 1 | Pause", Program.Screen());
 
+        GameplayController.instance.coins = GameplayController.instance.totalCoins - 1;
+        Run("wait 4.2", "wait 3.5");
+        Assert.Matches("== Level 2 ==[^=]*\\| Life 1 \\| Pause", Program.Screen());
         Run("wait 1");
         Meet(Ghost("Red"));
         Run("wait 3.9", "wait 1");
@@ -261,6 +264,7 @@ public class JobTests : GameTest
         Assert.DoesNotContain("Pause Panel", Program.Screen());
 
         Run("click Pause", "click Quit");
+        Assert.False(Music.mute);
         Assert.Equal(3, output.ToString().Split("banner test-banner hidden").Length - 1);
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
     }
