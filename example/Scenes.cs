@@ -48,6 +48,16 @@ public static class Scenes
 
     static void MainMenu()
     {
+        // The menu's own objects come first: the engine promises no order among the scripts' Start
+        // calls, and here the menu's runs before the persistent controllers' own.
+        GameObject exitPanel = Ui<Image>("Exit Panel", null).gameObject;
+        exitPanel.SetActive(false);
+        MainMenuController menu = new GameObject("Main Menu Controller").AddComponent<MainMenuController>();
+        menu.exitPanel = exitPanel;
+        Button("Start", null, menu.StartButton);
+        Button("Yes", exitPanel, menu.YesButton);
+        Button("No", exitPanel, menu.NoButton);
+
         new GameObject("Game Controller").AddComponent<GameController>();
 
         GameObject music = new GameObject("Music Controller");
@@ -63,14 +73,6 @@ public static class Scenes
         AdsManager ads = new GameObject("Ads Manager").AddComponent<AdsManager>();
         ads.AndroidBannerID = "test-banner";
         ads.AndroidInterstitalID = "test-interstitial";
-
-        GameObject exitPanel = Ui<Image>("Exit Panel", null).gameObject;
-        exitPanel.SetActive(false);
-        MainMenuController menu = new GameObject("Main Menu Controller").AddComponent<MainMenuController>();
-        menu.exitPanel = exitPanel;
-        Button("Start", null, menu.StartButton);
-        Button("Yes", exitPanel, menu.YesButton);
-        Button("No", exitPanel, menu.NoButton);
     }
 
     static void Level()

@@ -87,8 +87,8 @@ public class AdsManager : MonoBehaviour
         {
             int randomNum = UnityEngine.Random.Range(0, 999);
             // Range(0, 999) yields 0 to 998; with AdsPriority 10, the 100 multiples of 10 pass, so
-            // a non-forced call shows the ad about one time in ten.
-            if(isCompalusory || randomNum % DataManager.AdsPriority == 0)
+            // a non-forced call shows the ad about one time in ten, and with 0 never.
+            if(isCompalusory || (DataManager.AdsPriority != 0 && randomNum % DataManager.AdsPriority == 0))
                 interstitial.Show();
         }
     }

@@ -188,10 +188,11 @@ public class GameplayController : MonoBehaviour
     void CheckCoins()
     {
         // isLevelComplete stops the completion sequence from starting again on every following
-        // frame.
-        if (totalCoins == coins && !isLevelComplete)
+        // frame; isStartEat holds it back until an eat in progress has ended.
+        if (totalCoins == coins && !isLevelComplete && !isStartEat)
         {
             isLevelComplete = true;
+            gameInProgress = false;
             LevelComplete();
         }
     }
@@ -228,8 +229,8 @@ public class GameplayController : MonoBehaviour
 
         yield return new WaitForSeconds(delay);
 
-        // Chained from inside this coroutine, so StopAllCoroutines from StartConsumed can break
-        // the chain at either wait.
+        // Chained from inside this coroutine; StartConsumed refuses eats while isLevelComplete is
+        // set, so its StopAllCoroutines cannot break the chain at either wait.
         StartCoroutine(PrepareNextLevel(2f));
     }
 
@@ -324,17 +325,17 @@ public class GameplayController : MonoBehaviour
 
     /// <summary>
     /// Only the first call runs until ProcessConsumed clears isStartEat; overlapping eats are
-    /// ignored.
+    /// ignored, and so are eats during a death or a level completion.
     /// </summary>
     public void StartConsumed(EnemyController consumed)
     {
 
-        if (!isStartEat)
+        if (!isStartEat && !isDied && !isLevelComplete)
         {
-            // Stops every coroutine on this object, including blinking and any level or death
-            // timer in progress.
+            // Stops every coroutine on this object, including blinking.
             StopAllCoroutines();
             isStartEat = true;
+            gameInProgress = false;
             GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
             foreach (GameObject enemy in enemies)
             {
@@ -437,6 +438,7 @@ public class GameplayController : MonoBehaviour
         }
 
         isStartEat = false;
+        gameInProgress = true;
         // Restarted because StartConsumed stopped the earlier blinking loop.
         StartCoroutine(StartBlinking(blinkingScore));
     }
@@ -510,6 +512,7 @@ public class GameplayController : MonoBehaviour
                 MusicController.instance.PlayGameplaySound();
             }
         }
+        gameInProgress = true;
     }
 
     IEnumerator StartGameTimer(float delay)
@@ -545,6 +548,8 @@ public class GameplayController : MonoBehaviour
         if (!isDied)
         {
             isDied = true;
+            // Pause is refused from here until RestartGameTimer has ended the restart.
+            gameInProgress = false;
             GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
             foreach (GameObject enemy in enemies)
             {

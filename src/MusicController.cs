@@ -20,12 +20,7 @@ public class MusicController : MonoBehaviour
     void Awake()
     {
         CreateInstance();
-    }
-
-    void Start()
-    {
-        // Assigned in Start, so any call made before this object's Start would find audioSource
-        // unset.
+        // Assigned in Awake so other scripts can play through it from their own Start.
         audioSource = GetComponent<AudioSource>();
     }
 

@@ -241,8 +241,16 @@ public class JobTests : GameTest
 
         Run("click Start", "wait 3.5");
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-        GameplayController.instance.coins = GameplayController.instance.totalCoins - 1;
-        Run("wait 4.2");
+        // This time the last coin goes during an eat: the completion waits for the eat, then holds
+        // everyone, refuses pause, and an eat after that cannot cancel it.
+        Ghost("Red").StartAfraidMode();
+        Meet(Ghost("Red"));
+        GameplayController.instance.coins = GameplayController.instance.totalCoins;
+        Run("wait 1", "click Pause");
+        Assert.False(Ghost("Red").canMove);
+        Assert.DoesNotContain("Pause Panel", Program.Screen());
+        GameplayController.instance.StartConsumed(Ghost("Yellow"));
+        Run("wait 4");
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
     }
 
@@ -263,9 +271,20 @@ public class JobTests : GameTest
         Assert.True(Player.GetComponent<PlayerController>().canMove && Ghost("Red").canMove);
         Assert.DoesNotContain("Pause Panel", Program.Screen());
 
+        // Pause is refused while a death, its restart or an eat runs, and taken again after each.
+        Meet(Ghost("Red"));
+        Run("click Pause", "wait 3.9", "click Pause", "wait 1");
+        Assert.DoesNotContain("Pause Panel", Program.Screen());
+        Run("click Pause", "click Resume");
+        Assert.Equal(3, output.ToString().Split("banner test-banner shown at Bottom").Length - 1);
+        Ghost("Red").StartAfraidMode();
+        Meet(Ghost("Red"));
+        Run("click Pause", "wait 0.75");
+        Assert.DoesNotContain("Pause Panel", Program.Screen());
+
         Run("click Pause", "click Quit");
         Assert.False(Music.mute);
-        Assert.Equal(3, output.ToString().Split("banner test-banner hidden").Length - 1);
+        Assert.Equal(4, output.ToString().Split("banner test-banner hidden").Length - 1);
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
     }
 
