@@ -5,7 +5,7 @@
  * ChooseNextDirection picks the neighbour closest to a target point that depends on the mode (a
  * per-type chase target, the scatter corner runningHome, a random cell when afraid, the house when
  * eaten). Every mode switch goes through ChangeMode, which keeps previousMode and swaps speeds.
- * The ghost reads the shared grid GameplayController.instance.gameSize and reports deaths and
+ * The ghost reads the shared grid GameplayController.instance.grid and reports deaths and
  * eaten ghosts to GameplayController.
  */
 using UnityEngine;
@@ -726,7 +726,7 @@ public class EnemyController : MonoBehaviour
     {
         // The cast truncates toward zero, while GetPathPosition rounds, so 3.6 maps to 3 here and
         // to 4 there.
-        GameObject tileObject = GameplayController.instance.gameSize[(int)position.x, (int)position.y];
+        GameObject tileObject = GameplayController.instance.grid[(int)position.x, (int)position.y];
         if (tileObject != null)
         {
             if (tileObject.GetComponent<Intersect>() != null)
@@ -740,7 +740,7 @@ public class EnemyController : MonoBehaviour
     {
         int posX = Mathf.RoundToInt(position.x);
         int posY = Mathf.RoundToInt(position.y);
-        GameObject tileObject = GameplayController.instance.gameSize[posX, posY];
+        GameObject tileObject = GameplayController.instance.grid[posX, posY];
         if (tileObject != null)
         {
             return tileObject;
@@ -751,7 +751,7 @@ public class EnemyController : MonoBehaviour
     private GameObject GetTeleporter(Vector2 pos)
     {
 
-        GameObject tile = GameplayController.instance.gameSize[(int)pos.x, (int)pos.y];
+        GameObject tile = GameplayController.instance.grid[(int)pos.x, (int)pos.y];
         if (tile != null)
         {
             if (tile.GetComponent<Intersect>().isTeleporter)

@@ -17,7 +17,7 @@ public class GameplayController : MonoBehaviour
     private static int width = 28, height = 36;
 
     // variable size of an array of GameObject
-    public GameObject[,] gameSize = new GameObject[width, height];
+    public GameObject[,] grid = new GameObject[width, height];
     // An object for toggling gamePause
     public GameObject pausePanel;
 
@@ -140,7 +140,7 @@ public class GameplayController : MonoBehaviour
     /// </summary>
     void InitializeGameplayVariables()
     {
-        InitializeGameSize();
+        InitializeGrid();
 
         if (GameController.instance != null)
         {
@@ -288,13 +288,13 @@ public class GameplayController : MonoBehaviour
     /// Registers every maze object by its rounded position, so all maze pieces must sit at
     /// whole-number coordinates from 0 to 27 and 0 to 35.
     /// </summary>
-    void InitializeGameSize()
+    void InitializeGrid()
     {
         // Create an array of GameObject that contains all the GameObjects
-        Object[] listOfListOfObject = FindObjectsOfType(typeof(GameObject));
+        Object[] sceneObjects = FindObjectsOfType(typeof(GameObject));
 
         // iterate it using foreach
-        foreach (GameObject obj in listOfListOfObject)
+        foreach (GameObject obj in sceneObjects)
         {
 
             Vector2 objPosition = obj.transform.position;
@@ -314,7 +314,7 @@ public class GameplayController : MonoBehaviour
                 }
                 // The cast truncates, so a piece at 3.9 lands in column 3; a position outside the
                 // grid throws.
-                gameSize[(int)objPosition.x, (int)objPosition.y] = obj;
+                grid[(int)objPosition.x, (int)objPosition.y] = obj;
             }
 
         }

@@ -525,7 +525,7 @@ public class PlayerController : MonoBehaviour
         int x = Mathf.RoundToInt(position.x);
         int y = Mathf.RoundToInt(position.y);
 
-        GameObject path = GameplayController.instance.gameSize[x, y];
+        GameObject path = GameplayController.instance.grid[x, y];
 
         if (path != null)
         {
@@ -537,7 +537,7 @@ public class PlayerController : MonoBehaviour
 
     Intersect GetIntersectPosition (Vector2 position)
     {
-        GameObject path = GameplayController.instance.gameSize[(int)position.x, (int)position.y];
+        GameObject path = GameplayController.instance.grid[(int)position.x, (int)position.y];
 
         if (path != null)
         {
@@ -566,7 +566,7 @@ public class PlayerController : MonoBehaviour
     
     GameObject GetTeleporter(Vector2 position)
     {
-        GameObject teleporter = GameplayController.instance.gameSize[(int)position.x, (int)position.y];
+        GameObject teleporter = GameplayController.instance.grid[(int)position.x, (int)position.y];
 
         if (teleporter != null)
         {

@@ -97,7 +97,7 @@ public class JobTests : GameTest
     {
         Play();
         Run("wait 0.1");
-        GameObject coin = GameplayController.instance.gameSize[9, 2];
+        GameObject coin = GameplayController.instance.grid[9, 2];
         Assert.False(coin.GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(10, GameController.instance.currentScore);
         Assert.Equal(1, GameplayController.instance.coins);
