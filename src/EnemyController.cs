@@ -574,8 +574,8 @@ public class EnemyController : MonoBehaviour
     private Vector2 GetRandomPath()
     {
         // The upper bounds are exclusive, giving x in 0 to 27 and y in 0 to 35.
-        int x = UnityEngine.Random.Range(0, 28);
-        int y = UnityEngine.Random.Range(0, 36);
+        int x = UnityEngine.Random.Range(0, GameplayController.width);
+        int y = UnityEngine.Random.Range(0, GameplayController.height);
         return new Vector2(x, y);
     }
 

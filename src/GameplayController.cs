@@ -14,7 +14,7 @@ public class GameplayController : MonoBehaviour
     // The actual Instance 
     public static GameplayController instance;
     // A static variable already initialize with the size of our maze x and y
-    private static int width = 28, height = 36;
+    public static int width = 28, height = 36;
 
     // variable size of an array of GameObject
     public GameObject[,] grid = new GameObject[width, height];
