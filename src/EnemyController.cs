@@ -249,7 +249,7 @@ public class EnemyController : MonoBehaviour
         // into points; StartAfraidMode resets it to 0.
         GameplayController.instance.counter++;
         GameController.instance.currentScore += GameplayController.instance.ScoreCounter(GameplayController.instance.counter);
-        GameplayController.instance.StartConsumed(this.GetComponent<EnemyController>());
+        GameplayController.instance.StartConsumed(this);
         currentMode = Mode.Eaten;
         // moveSpeed is raised to eatenSpeed for the trip home; CheckIsInHouse later sets
         // normalSpeed rather than previousSpeed.
@@ -489,8 +489,7 @@ public class EnemyController : MonoBehaviour
     {
         // Red aims at the player's rounded cell.
         Vector2 p = player.transform.localPosition;
-        Vector2 pos = new Vector2(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y));
-        return pos;
+        return new Vector2(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y));
     }
     private Vector2 GetYellowTargetPos()
     {
@@ -501,8 +500,7 @@ public class EnemyController : MonoBehaviour
         int posX = Mathf.RoundToInt(p.x);
         int posY = Mathf.RoundToInt(p.y);
         Vector2 pivotPos = new Vector2(posX, posY);
-        Vector2 pos = pivotPos + 4 * playerMoveDir;
-        return pos;
+        return pivotPos + 4 * playerMoveDir;
     }
     private Vector2 GetPurpleTargetPos()
     {
@@ -757,8 +755,7 @@ public class EnemyController : MonoBehaviour
             if (tile.GetComponent<Intersect>().isTeleporter)
             {
                 // Returns the paired gateWay object of a teleporter node, or null for other nodes.
-                GameObject g = tile.GetComponent<Intersect>().gateWay;
-                return g;
+                return tile.GetComponent<Intersect>().gateWay;
             }
         }
         return null;
@@ -786,8 +783,7 @@ public class EnemyController : MonoBehaviour
         float distX = dist1.x - dist2.x;
         float distY = dist1.y - dist2.y;
         // The Euclidean distance is used to rank neighbour nodes against the target point.
-        float dist = Mathf.Sqrt((distX * distX) + (distY * distY));
-        return dist;
+        return Mathf.Sqrt((distX * distX) + (distY * distY));
     }
 
 }

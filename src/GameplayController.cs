@@ -410,7 +410,7 @@ public class GameplayController : MonoBehaviour
     IEnumerator StartBlinking(Text blinkingText)
     {
         yield return new WaitForSeconds(0.25f);
-        blinkingText.GetComponent<Text>().enabled = !blinkingText.GetComponent<Text>().enabled;
+        blinkingText.enabled = !blinkingText.enabled;
         StartCoroutine(StartBlinking(blinkingText));
     }
 

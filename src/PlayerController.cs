@@ -574,8 +574,7 @@ public class PlayerController : MonoBehaviour
             {
                 // Returns the paired gateway object; Move moves the player there and uses its
                 // Intersect as the new current position.
-                GameObject gateway = teleporter.GetComponent<Intersect>().gateWay;
-                return gateway;
+                return teleporter.GetComponent<Intersect>().gateWay;
             }
         }
 
