@@ -201,9 +201,9 @@ public class EnemyController : MonoBehaviour
         // eaten trip.
         if (currentMode == Mode.Eaten)
         {
-            GameObject currentState = GetPathPosition(transform.position);
+            GameObject currentTile = GetPathPosition(transform.position);
 
-            if (currentState != null && currentState.transform.GetComponent<Intersect>() != null && currentState.transform.GetComponent<Intersect>().isHouse)
+            if (currentTile != null && currentTile.transform.GetComponent<Intersect>() != null && currentTile.transform.GetComponent<Intersect>().isHouse)
             {
                 moveSpeed = normalSpeed;
                 Intersect c = GetIntersectPosition(transform.position);
@@ -227,9 +227,9 @@ public class EnemyController : MonoBehaviour
 
         // Boxes start at each transform's position and are a quarter of the sprite's size; with
         // 1x1 sprites, a hit needs the positions within 0.25 on both axes.
-        Rect enemy = new Rect(transform.position, transform.GetComponent<SpriteRenderer>().sprite.bounds.size / 4);
-        Rect player1 = new Rect(player.transform.position, player.transform.GetComponent<SpriteRenderer>().sprite.bounds.size / 4);
-        if (enemy.Overlaps(player1))
+        Rect enemyBox = new Rect(transform.position, transform.GetComponent<SpriteRenderer>().sprite.bounds.size / 4);
+        Rect playerBox = new Rect(player.transform.position, player.transform.GetComponent<SpriteRenderer>().sprite.bounds.size / 4);
+        if (enemyBox.Overlaps(playerBox))
         {
             // An afraid ghost is eaten; a ghost already in Eaten ignores the player.
             if (currentMode == Mode.Afraid)
@@ -662,10 +662,10 @@ public class EnemyController : MonoBehaviour
             {
                 if (currentMode != Mode.Eaten)
                 {
-                    GameObject currentState = GetPathPosition(currentPosition.transform.position);
+                    GameObject currentTile = GetPathPosition(currentPosition.transform.position);
                     // At the house entrance, ghosts that are not eaten cannot choose down, so only
                     // eaten eyes re-enter.
-                    if (currentState.transform.GetComponent<Intersect>().isHouseEntrance)
+                    if (currentTile.transform.GetComponent<Intersect>().isHouseEntrance)
                     {
                         if (currentPosition.possibleDirection[i] != Vector2.down)
                         {
@@ -774,14 +774,14 @@ public class EnemyController : MonoBehaviour
     {
         // For example, previous node at (1, 1) and target at (4, 1) give 9; at (4.1, 1) the
         // ghost's value is 9.61, which is greater, so it has arrived.
-        float AllGlobalLength = LengthFromIntersect(targetPosition.transform.position);
+        float targetGlobalLength = LengthFromIntersect(targetPosition.transform.position);
         float currentGlobalLength = LengthFromIntersect(transform.localPosition);
-        return currentGlobalLength > AllGlobalLength;
+        return currentGlobalLength > targetGlobalLength;
     }
-    private float GetDistance(Vector2 dist1, Vector2 dist2)
+    private float GetDistance(Vector2 pos1, Vector2 pos2)
     {
-        float distX = dist1.x - dist2.x;
-        float distY = dist1.y - dist2.y;
+        float distX = pos1.x - pos2.x;
+        float distY = pos1.y - pos2.y;
         // The Euclidean distance is used to rank neighbour nodes against the target point.
         return Mathf.Sqrt((distX * distX) + (distY * distY));
     }

@@ -459,16 +459,16 @@ public class PlayerController : MonoBehaviour
 
         if (pathPosition != null)
         {
-            Coins pathController = pathPosition.GetComponent<Coins>();
+            Coins coin = pathPosition.GetComponent<Coins>();
 
             // didGet ensures each coin is counted once; only silver and gold coins add to the
             // count and to the score.
-            if (pathController != null && pathController.didGet == false)
+            if (coin != null && coin.didGet == false)
             {
-                if (pathController.silverCoin || pathController.goldCoin)
+                if (coin.silverCoin || coin.goldCoin)
                 {
                     pathPosition.GetComponent<SpriteRenderer>().enabled = false;
-                    pathController.didGet = true;
+                    coin.didGet = true;
                     GameplayController.instance.coins++;
 
                     if (GameController.instance != null)
@@ -477,7 +477,7 @@ public class PlayerController : MonoBehaviour
                     }
 
                     // If coin is a goldCoin, make all the ghosts afraid
-                    if (pathController.goldCoin)
+                    if (coin.goldCoin)
                     {
                         // Every object tagged Enemy is expected to carry an EnemyController.
                         GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
